@@ -1,0 +1,88 @@
+using UnityEngine;
+
+/// <summary>
+/// Inspector settings for a fluid spawner; the spawn methods have no bodies, so only the gizmo
+/// preview and Stop do anything.
+/// </summary>
+public class FluidCreator : MonoBehaviour
+{
+    public enum EGasType
+    {
+        Green,
+        Blue
+    }
+
+    public EGasType m_GasType;
+    public float m_FluidLifeTime = 3;
+    public FluidUnit.State m_FluidState = FluidUnit.State.Water;
+    /// <summary>
+    /// Radius of the circular spawn area for water and lava, limited to 0 to 2 in the inspector.
+    /// </summary>
+    [Range(0, 2)]
+    public float m_SpawnRange = 0.5f;
+    public int m_SpawnNum = 50;
+    [Header("Gas")]
+    public float m_SpawnWidth = 1;
+    public float m_SpawnHeigh = 1;
+    public Color m_GizmosColor = Color.green;
+
+    private void Spawn()
+    {
+    }
+
+    void Stop()
+    {
+        enabled = false;
+    }
+
+    private void OnDrawGizmos()
+    {
+        if (m_FluidState == FluidUnit.State.Gas)
+        {
+            Gizmos.color = m_GizmosColor;
+            Gizmos.DrawWireCube(transform.position, new Vector3(m_SpawnWidth, m_SpawnHeigh));
+        }
+        else
+        {
+            float intervalAngle = 0.1f;
+            Matrix4x4 cyber = Gizmos.matrix;
+            // Rotating 90° about x tilts the XZ circle into the object's XY plane.
+            Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation * Quaternion.AngleAxis(90, Vector3.right), Vector3.one);
+            Color orginClor = Gizmos.color;
+            Gizmos.color = m_GizmosColor;
+            Vector3 formNode = Vector3.zero;
+            Vector3 startNode = Vector3.zero;
+            // Steps of 0.1 radian give 63 points; the last point is joined back to the first to
+            // close the circle.
+            for (float angle = 0; angle < 2 * Mathf.PI; angle += intervalAngle)
+            {
+                float cosA = m_SpawnRange * Mathf.Cos(angle);
+                float sinA = m_SpawnRange * Mathf.Sin(angle);
+                Vector3 currentNode = new Vector3(cosA, 0, sinA);
+                if (angle == 0)
+                {
+                    startNode = currentNode;
+                }
+                else
+                {
+                    Gizmos.DrawLine(formNode, currentNode);
+                }
+                formNode = currentNode;
+            }
+            Gizmos.DrawLine(startNode, formNode);
+            Gizmos.color = orginClor;
+            // Gizmo matrix and color are restored so later gizmo drawing is not affected.
+            Gizmos.matrix = cyber;
+        }
+    }
+
+    [ContextMenu("Spawn")]
+    private void PreSpawn()
+    {
+    }
+
+    [ContextMenu("Clear")]
+    private void ClearChild()
+    {
+    }
+}
