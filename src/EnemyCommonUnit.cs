@@ -111,9 +111,8 @@ public class EnemyCommonUnit : EnemyController, ILevelTarget, IVelocityBeforeCol
         {
             return;
         }
-        // This array has length zero, so GetContacts fills nothing and the particle always falls
-        // back to the colliding object's position.
-        ContactPoint2D[] contacts = new ContactPoint2D[0];
+        // Sized by the contact count, so the hit particle can be placed at the first contact.
+        ContactPoint2D[] contacts = new ContactPoint2D[collision.contactCount];
         collision.GetContacts(contacts);
         if (collision.rigidbody.gameObject.CompareTag("Player"))
         {

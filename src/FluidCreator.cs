@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Inspector settings for a fluid spawner; the spawn methods have no bodies, so only the gizmo
-/// preview and Stop do anything.
+/// A fluid spawner: its editor menus lay out its particles as children inside the area that its
+/// gizmo draws, or clear them.
 /// </summary>
 public class FluidCreator : MonoBehaviour
 {
@@ -28,6 +28,24 @@ public class FluidCreator : MonoBehaviour
 
     private void Spawn()
     {
+        // The gas prefab follows the gas colour; water and lava have one prefab each.
+        string path = m_FluidState == FluidUnit.State.Gas ? "Fluid/Gas" + m_GasType : "Fluid/" + m_FluidState;
+        FluidUnit prefab = Resources.Load<FluidUnit>(path);
+        for (int i = 0; i < m_SpawnNum; i++)
+        {
+            Vector3 offset;
+            if (m_FluidState == FluidUnit.State.Gas)
+            {
+                offset = new Vector3(Random.Range(-m_SpawnWidth, m_SpawnWidth), Random.Range(-m_SpawnHeigh, m_SpawnHeigh)) * 0.5f;
+            }
+            else
+            {
+                float angle = Random.Range(0f, 2 * Mathf.PI);
+                offset = transform.rotation * new Vector3(Mathf.Cos(angle), Mathf.Sin(angle)) * Random.Range(0f, m_SpawnRange);
+            }
+            FluidUnit unit = Instantiate<FluidUnit>(prefab, transform);
+            unit.transform.position = transform.position + offset;
+        }
     }
 
     void Stop()
@@ -79,10 +97,16 @@ public class FluidCreator : MonoBehaviour
     [ContextMenu("Spawn")]
     private void PreSpawn()
     {
+        ClearChild();
+        Spawn();
     }
 
     [ContextMenu("Clear")]
     private void ClearChild()
     {
+        for (int i = transform.childCount - 1; i >= 0; i--)
+        {
+            Destroy(transform.GetChild(i).gameObject);
+        }
     }
 }

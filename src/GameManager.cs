@@ -256,8 +256,8 @@ public class GameManager : PBase
     public IEnumerator ShowHintStep()
     {
         OnHintStart?.Invoke();
-        // Length - 1 leaves out the last entry of m_PlugHintStep. Null entries are skipped.
-        for (int i = 0; i < m_PlugHintStep.Length - 1; i++)
+        // Every entry of m_PlugHintStep is shown in order. Null entries are skipped.
+        for (int i = 0; i < m_PlugHintStep.Length; i++)
         {
             if (m_PlugHintStep[i] == null) continue;
             yield return m_PlugHintStep[i].DoHint();

@@ -53,9 +53,9 @@ public class LaserLineUnit : MonoBehaviour
         hit = Physics2D.Raycast(origin, dir, MaxLength - nowLength, castLayer);
         if (hit.collider != null)//射线发生了碰撞
         {
-            // Adds the distance from the emitter, not from this segment's origin, so after a
-            // bounce the path length is overstated and the beam shortens early.
-            nowLength += Vector2.Distance(transform.position, hit.point);
+            // Adds this segment's length, from its own origin to the hit, so after a bounce the
+            // beam still reaches MaxLength along its path.
+            nowLength += Vector2.Distance(origin, hit.point);
             m_Line.positionCount += 1;
             m_Line.SetPosition(m_Line.positionCount - 1, hit.point);
 

@@ -1,0 +1,5 @@
+public enum EUIName
+{
+    MainMenu,
+    Preloading,
+}
