@@ -147,18 +147,18 @@ public static class Program
 
         if (b_WithWall)
         {
-            GameObject wall = Add("Wall", stage, 0, 0);
+            GameObject wall = Add("Wall", stage, 7, 0);
             wall.layer = LayerMask.NameToLayer("LevelObstacle");
             wall.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 4);
         }
 
-        Enemy = Add("Enemy", stage, 8, 0);
+        Enemy = Add("Enemy", stage, 10, 0);
         Enemy.tag = "Enemy";
         Enemy.layer = LayerMask.NameToLayer("Character");
         Enemy.AddComponent<Rigidbody2D>().gravityScale = 0;
         Enemy.AddComponent<BoxCollider2D>().size = new Vector2(1, 2);
         Enemy.AddComponent<Animator>();
-        Add("Spine", Enemy.transform, 8, 0).AddComponent<Spine.Unity.SkeletonAnimator>();
+        Add("Spine", Enemy.transform, 10, 0).AddComponent<Spine.Unity.SkeletonAnimator>();
         Enemy.AddComponent<EnemyCommonUnit>();
 
         Player = new GameObject("Player");
