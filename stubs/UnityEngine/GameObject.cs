@@ -1,6 +1,7 @@
 // Stand-in for Unity's GameObject (components, activity, tags, messages); not Unity's code.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine;
 
@@ -92,6 +93,17 @@ public sealed class GameObject : Object
     {
         Component c = (Component)Activator.CreateInstance(type, true);
         c.m_GameObject = this;
+        // As Unity's serializer does, serialized arrays and lists start empty, not null.
+        for (Type t = type; t != typeof(Object); t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                {
+                    f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+                }
+            }
+        }
         List_Components.Add(c);
         if (c is MonoBehaviour mb)
         {
