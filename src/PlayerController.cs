@@ -9,7 +9,6 @@ public class PlayerController : MonoBehaviour
 {
     public enum EMoveType
     {
-        Walk,
         RunHappy
     }
 
@@ -81,12 +80,12 @@ public class PlayerController : MonoBehaviour
         {
             return;
         }
-        Co_Run = StartCoroutine(_Run(duration, type));
+        Co_Run = StartCoroutine(_Run(duration));
     }
 
-    IEnumerator _Run(float duration, EMoveType type)
+    IEnumerator _Run(float duration)
     {
-        m_Animator.SetBool("run", type == EMoveType.RunHappy);
+        m_Animator.SetBool("run", true);
         yield return new WaitForSeconds(duration);
         m_Animator.SetBool("run", false);
         Co_Run = null;

@@ -31,7 +31,6 @@ public static class WJUtils
     public static bool? GDPRAdsConsent { get; private set; }
     public static bool AdsRemoved { get; private set; }
     public static bool IsBannerShown { get; private set; }
-    public static int BannerShowCount { get; private set; }
     private static readonly HashSet<string> Set_Unlocked = new HashSet<string>();
 
     public static void Reset()
@@ -42,7 +41,6 @@ public static class WJUtils
         InterstitialReady = RewardVideoReady = true;
         RewardVideoCancelled = AdsRemoved = IsBannerShown = false;
         GDPRAdsConsent = null;
-        BannerShowCount = 0;
         Set_Unlocked.Clear();
     }
     #endregion
@@ -63,7 +61,6 @@ public static class WJUtils
     {
         if (AdsRemoved) return;
         IsBannerShown = true;
-        BannerShowCount++;
     }
 
     public static void HideAds()

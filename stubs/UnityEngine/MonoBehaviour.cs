@@ -82,7 +82,6 @@ public class AsyncOperation : YieldInstruction
 {
     public bool isDone => true;
     public float progress => 1f;
-    public bool allowSceneActivation { get; set; } = true;
 }
 
 /// <summary>

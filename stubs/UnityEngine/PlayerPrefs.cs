@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 namespace UnityEngine;
 
 /// <summary>
-/// Every change is written to FilePath at once, as Unity writes its prefs on quit.
+/// Every change is written to FilePath at once, so values last from run to run.
 /// </summary>
 public static class PlayerPrefs
 {

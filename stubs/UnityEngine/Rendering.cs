@@ -52,7 +52,7 @@ public class AnimatorControllerParameter
     public string name;
 }
 
-/// <summary>Keeps the parameters set on it; triggers stay set until ResetTrigger.</summary>
+/// <summary>Keeps the parameters set on it, for a host to read; a trigger stays set once set.</summary>
 public class Animator : Behaviour
 {
     private List<string> List_Parameters = new List<string>();
@@ -91,11 +91,6 @@ public class Animator : Behaviour
     public void SetTrigger(string name)
     {
         m_Triggers[name] = true;
-    }
-
-    public void ResetTrigger(string name)
-    {
-        m_Triggers[name] = false;
     }
 
     public bool GetTrigger(string name)
