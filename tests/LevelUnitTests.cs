@@ -2,162 +2,328 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Xunit.Assert;
-using E = EnemyCommonUnit;
-using F = FluidUnit.State;
 
 public class LevelUnitTests : EngineTest
 {
     public LevelUnitTests() => Level.Load(1);
-    static Transform S => Level.Stages[0].transform;
-    static Animator A(Component c) => c.GetComponentInChildren<Animator>();
-    static Animator P => A(Level.Player);
-    static bool Runs => P.GetBool("run");
-    static bool Over => GameManager.Instance.IsGameOver;
-    static void R(int n = 1) => Engine.RunFrames(n);
-    static GameObject G(object o) => o as GameObject ?? ((Component)o).gameObject;
-    static void Hit(object a, object b, float v = 0, params ContactPoint2D[] c) => G(a).SendMessage("OnCollisionEnter2D", new Collision2D(G(b).GetComponent<Collider2D>(), new Vector2(0, v), c));
-    static void In(object a, object b, string m = "OnTriggerEnter2D") => G(a).SendMessage(m, G(b).GetComponent<Collider2D>());
-    static bool Flip(E e) => e.GetComponentInChildren<Spine.Unity.SkeletonAnimator>().skeleton.FlipX;
-    static Transform[] Clones(string n) => Object.FindObjectsOfType<Transform>().Where(t => t.name == n + "(Clone)").ToArray();
-    static T Set<T>(T o, string f, object v = null) { Engine.SetField(o, f, v ?? true); return o; }
-    static FluidUnit Fluid(F s, int layer = 4) => Set(Body(layer: layer).AddComponent<FluidUnit>(), "m_CurrentState", s);
 
-    static GameObject Body(string tag = "Untagged", float x = 0, float y = 9, int layer = 0)
+    static Transform Stage => Level.Stages[0].transform;
+    static Animator AnimatorOf(Component component) => component.GetComponentInChildren<Animator>();
+    static Animator PlayerAnimator => AnimatorOf(Level.Player);
+    static bool PlayerRuns => PlayerAnimator.GetBool("run");
+    static bool IsGameOver => GameManager.Instance.IsGameOver;
+    static GameObject GameObjectOf(object thing) => thing as GameObject ?? ((Component)thing).gameObject;
+
+    static void RaiseCollision(object target, object other, float speed = 0, params ContactPoint2D[] contacts) =>
+        GameObjectOf(target).SendMessage("OnCollisionEnter2D", new Collision2D(GameObjectOf(other).GetComponent<Collider2D>(), new Vector2(0, speed), contacts));
+
+    static void RaiseTrigger(object target, object other, string message = "OnTriggerEnter2D") =>
+        GameObjectOf(target).SendMessage(message, GameObjectOf(other).GetComponent<Collider2D>());
+
+    static bool IsFlipped(EnemyCommonUnit enemy) => enemy.GetComponentInChildren<Spine.Unity.SkeletonAnimator>().skeleton.FlipX;
+    static Transform[] Clones(string name) => Object.FindObjectsOfType<Transform>().Where(t => t.name == name + "(Clone)").ToArray();
+
+    static T SetField<T>(T target, string field, object value)
     {
-        var g = Level.Add(tag, S, x, y); (g.tag, g.layer) = (tag, layer); g.AddComponent<BoxCollider2D>();
-        return g.AddComponent<Rigidbody2D>().gameObject;
+        Engine.SetField(target, field, value);
+        return target;
     }
 
-    static GameObject Dead(int enemy, int player)
+    static FluidUnit MakeFluid(FluidUnit.State state, int layer = 4) => SetField(MakeBody(layer: layer).AddComponent<FluidUnit>(), "m_CurrentState", state);
+    static FluidUnit MakeWater(int layer = 4) => MakeFluid(FluidUnit.State.Water, layer);
+
+    static GameObject MakeBody(string tag = "Untagged", float x = 0, float y = 9, int layer = 0)
     {
-        var t = Body("DeadObject").AddComponent<DeadTargetUnit>();
-        (t.IsDelet, t.EnemyFinishType, t.PlayerFinishType) = (true, (E.EDeadType)enemy, (PlayerController.EFinishType)player); return t.gameObject;
+        var body = Level.Add(tag, Stage, x, y);
+        body.tag = tag;
+        body.layer = layer;
+        body.AddComponent<BoxCollider2D>();
+        body.AddComponent<Rigidbody2D>();
+        return body;
     }
 
-    static E Enemy(float x, float y = 0, params string[] p)
+    static GameObject MakeDeadObject(EnemyCommonUnit.EDeadType enemyFinish, PlayerController.EFinishType playerFinish)
     {
-        var e = Level.Enemy(S, x, p); e.transform.position = new Vector3(x, y); return e;
+        var target = MakeBody("DeadObject").AddComponent<DeadTargetUnit>();
+        target.IsDelet = true;
+        target.EnemyFinishType = enemyFinish;
+        target.PlayerFinishType = playerFinish;
+        return target.gameObject;
     }
 
-    static LineRenderer Laser(float x, float y, float angle)
+    static EnemyCommonUnit MakeEnemy(float x, float y = 0, params string[] parameters)
     {
-        var g = Level.Add("L", S, x, y); g.transform.rotation = Quaternion.AngleAxis(angle, new Vector3(0, 0, 1)); g.AddComponent<LaserLineUnit>();
-        return g.AddComponent<LineRenderer>();
+        var enemy = Level.Enemy(Stage, x, parameters);
+        enemy.transform.position = new Vector3(x, y);
+        return enemy;
     }
 
-    [Fact] // 11: chase a seen target, a LevelObstacle wall hides it; touch kills
+    static LineRenderer MakeLaser(float x, float y, float angle)
+    {
+        var laser = Level.Add("L", Stage, x, y);
+        laser.transform.rotation = Quaternion.AngleAxis(angle, new Vector3(0, 0, 1));
+        laser.AddComponent<LaserLineUnit>();
+        return laser.AddComponent<LineRenderer>();
+    }
+
+    // job 11: chases what it sees, not past a LevelObstacle; touch kills
+    [Fact]
     public void EnemyChases()
     {
-        E r = Enemy(3), l = Enemy(-12); var w = Body(x: -9, y: 0, layer: LayerMask.NameToLayer("LevelObstacle")); w.SetActive(false); R(12);
-        True(r.GetComponent<Rigidbody2D>().velocity.x == -5 && l.GetComponent<Rigidbody2D>().velocity.x == 5 && Flip(l) && !Flip(r));
-        w.SetActive(true); R(); True(A(l).GetFloat("moveSpeed") == 0); Hit(r, Level.Player); True(P.GetTrigger("stone") && Over);
+        var right = MakeEnemy(3);
+        var left = MakeEnemy(-12);
+        var wall = MakeBody(x: -9, y: 0, layer: LayerMask.NameToLayer("LevelObstacle"));
+        wall.SetActive(false);
+        Engine.RunFrames(12);
+        Assert.True(right.GetComponent<Rigidbody2D>().velocity.x == -5 && left.GetComponent<Rigidbody2D>().velocity.x == 5);
+        Assert.True(IsFlipped(left) && !IsFlipped(right));
+        wall.SetActive(true);
+        Engine.RunFrame();
+        Assert.Equal(0, AnimatorOf(left).GetFloat("moveSpeed"));
+        RaiseCollision(right, Level.Player);
+        Assert.True(PlayerAnimator.GetTrigger("stone") && IsGameOver);
     }
 
-    [Fact] // 11, 16: deaths by kind; drop item; DeadHide; key -> level check after 1.5 s
+    // jobs 11, 16: deaths by kind, drop, DeadHide; key -> level check
+    [Fact]
     public void EnemyDies()
     {
-        var drop = new GameObject("Coin"); drop.SetActive(false); drop.AddComponent<Rigidbody2D>().mass = 2; Resources.Register("Coin", drop);
-        var e = Enumerable.Range(0, 4).Select(i => Enemy(10 + 3 * i, 0, "deadFire", "deadElectric", "deadGas")).ToArray();
-        GameObject hat = Level.Add("Hat", e[1].transform), d = Dead(4, 0);
-        Set(e[1], "DeadHide", new[] { hat }); Set(e[0], "m_DropItemPrefab", drop); Set(e[3], "IsKey");
-        e[0].GetComponent<Collider2D>().offset = new Vector2(0, .5f); R();
-        In(e[0], Body("Hot")); In(e[1], Body("Electric")); In(e[2], Body("Gas")); Hit(e[3], d);
-        True(A(e[0]).GetBool("deadFire") && A(e[1]).GetBool("deadElectric") && A(e[2]).GetBool("dead") && A(e[3]).GetBool("deadGas") && !hat.activeSelf);
-        var coin = Clones("Coin")[0]; True(coin.GetComponent<Rigidbody2D>().velocity == new Vector2(0, 10) && coin.position == new Vector3(10, .5f));
-        R(74); True(d == null && !Runs); R(); True(Runs);
+        var prefab = new GameObject("Coin");
+        prefab.SetActive(false);
+        prefab.AddComponent<Rigidbody2D>().mass = 2;
+        Resources.Register("Coin", prefab);
+        var enemies = Enumerable.Range(0, 4).Select(i => MakeEnemy(10 + 3 * i, 0, "deadFire", "deadElectric", "deadGas")).ToArray();
+        var hat = Level.Add("Hat", enemies[1].transform);
+        var killer = MakeDeadObject(EnemyCommonUnit.EDeadType.Gas, PlayerController.EFinishType.Lose);
+        SetField(enemies[1], "DeadHide", new[] { hat });
+        SetField(enemies[0], "m_DropItemPrefab", prefab);
+        SetField(enemies[3], "IsKey", true);
+        enemies[0].GetComponent<Collider2D>().offset = new Vector2(0, .5f);
+        Engine.RunFrame();
+        RaiseTrigger(enemies[0], MakeBody("Hot"));
+        RaiseTrigger(enemies[1], MakeBody("Electric"));
+        RaiseTrigger(enemies[2], MakeBody("Gas"));
+        RaiseCollision(enemies[3], killer);
+        Assert.True(AnimatorOf(enemies[0]).GetBool("deadFire") && AnimatorOf(enemies[1]).GetBool("deadElectric"));
+        Assert.True(AnimatorOf(enemies[2]).GetBool("dead") && AnimatorOf(enemies[3]).GetBool("deadGas") && !hat.activeSelf);
+        var coin = Clones("Coin")[0];
+        Assert.True(coin.GetComponent<Rigidbody2D>().velocity == new Vector2(0, 10) && coin.position == new Vector3(10, .5f));
+        Engine.RunFrames(74);
+        Assert.True(killer == null && !PlayerRuns);
+        Engine.RunFrame();
+        Assert.True(PlayerRuns);
     }
 
-    [Fact] // 11, 16, #6: fast hits (recorded or relative speed); particle at the contact
+    // jobs 11, 16, #6: fast hits kill; particle at the contact
+    [Fact]
     public void EnemyFastHit()
     {
-        E a = Enemy(10, 9), b = Enemy(14, 9); var rock = Body("DeadObjectSpeed", 0, 20); rock.AddComponent<DeadObjectSpeedUnit>();
-        var rb = rock.GetComponent<Rigidbody2D>(); rb.velocity = new Vector2(0, -4.9f); R(2); Hit(b, rock, 4.9f); False(A(b).GetBool("dead"));
-        Hit(b, rock, 5); rb.velocity = new Vector2(0, -5); R(); Hit(a, rock, 0, new ContactPoint2D(new Vector2(10, 1), default));
-        True(A(a).GetBool("dead") && A(b).GetBool("dead"));
-        Equal(new[] { new Vector3(0, 20), new Vector3(10, 1) }, Clones("shouji").Select(t => t.position));
+        var first = MakeEnemy(10, 9);
+        var second = MakeEnemy(14, 9);
+        var rock = MakeBody("DeadObjectSpeed", 0, 20);
+        rock.AddComponent<DeadObjectSpeedUnit>();
+        var rockBody = rock.GetComponent<Rigidbody2D>();
+        rockBody.velocity = new Vector2(0, -4.9f);
+        Engine.RunFrames(2);
+        RaiseCollision(second, rock, 4.9f);
+        Assert.False(AnimatorOf(second).GetBool("dead"));
+        RaiseCollision(second, rock, 5);
+        rockBody.velocity = new Vector2(0, -5);
+        Engine.RunFrame();
+        RaiseCollision(first, rock, 0, new ContactPoint2D(new Vector2(10, 1), default));
+        Assert.True(AnimatorOf(first).GetBool("dead") && AnimatorOf(second).GetBool("dead"));
+        Assert.Equal(new[] { new Vector3(0, 20), new Vector3(10, 1) }, Clones("shouji").Select(t => t.position));
     }
 
-    [Fact] // 11: finish items; ElectricEel kills a listed enemy
+    // job 11: finish items; ElectricEel kills listed prey
+    [Fact]
     public void EnemyFinishItemAndPrey()
     {
-        E eel = Enemy(10), fish = Enemy(14, 0, "deadElectric"), k = Enemy(20); eel.name = "ElectricEel"; fish.name = "Fish";
-        var bomb = Body(x: 25, y: 0); Set(eel, "List_KillEnemyName", new List<string> { "Fish" });
-        Set(Set(k, "List_FinishItem", new List<GameObject> { bomb }), "IsKey"); R(2); True(Flip(eel) && Flip(k)); Hit(eel, fish); Hit(k, bomb); R();
-        True(A(fish).GetBool("deadElectric") && A(eel).GetTrigger("attack") && A(k).GetTrigger("finish") && k.IsUnlock && bomb == null);
+        var eel = MakeEnemy(10);
+        var fish = MakeEnemy(14, 0, "deadElectric");
+        var key = MakeEnemy(20);
+        eel.name = "ElectricEel";
+        fish.name = "Fish";
+        var bomb = MakeBody(x: 25, y: 0);
+        SetField(eel, "List_KillEnemyName", new List<string> { "Fish" });
+        SetField(key, "List_FinishItem", new List<GameObject> { bomb });
+        SetField(key, "IsKey", true);
+        Engine.RunFrames(2);
+        Assert.True(IsFlipped(eel) && IsFlipped(key));
+        RaiseCollision(eel, fish);
+        RaiseCollision(key, bomb);
+        Engine.RunFrame();
+        Assert.True(AnimatorOf(fish).GetBool("deadElectric") && AnimatorOf(eel).GetTrigger("attack"));
+        Assert.True(AnimatorOf(key).GetTrigger("finish") && key.IsUnlock && bomb == null);
     }
 
-    [Fact] // rule: missing death parameter -> "dead"; finished ignores later deaths
+    // rule: unknown death parameter -> "dead"; dies once
+    [Fact]
     public void EnemyDeathRules()
     {
-        var e = Enemy(10, 0, "deadElectric"); R(); In(e, Body("Hot")); In(e, Body("Electric")); e.Dead(E.EDeadType.Electric);
-        True(A(e).GetBool("dead") && !A(e).GetBool("deadFire") && !A(e).GetBool("deadElectric") && Clones("shandian").Length == 0);
+        var enemy = MakeEnemy(10, 0, "deadElectric");
+        Engine.RunFrame();
+        RaiseTrigger(enemy, MakeBody("Hot"));
+        RaiseTrigger(enemy, MakeBody("Electric"));
+        enemy.Dead(EnemyCommonUnit.EDeadType.Electric);
+        Assert.True(AnimatorOf(enemy).GetBool("dead"));
+        Assert.True(!AnimatorOf(enemy).GetBool("deadFire") && !AnimatorOf(enemy).GetBool("deadElectric"));
+        Assert.Empty(Clones("shandian"));
     }
 
-    [Fact] // 12: key fire out at the 15th water entry -> level check
+    // job 12: key fire out at the 15th water drop
+    [Fact]
     public void FireOut()
     {
-        var f = Body("Fire"); var w = Fluid(F.Water); Set(f.AddComponent<FireUnit>(), "IsKey"); In(f, Body());
+        var fire = MakeBody("Fire");
+        var water = MakeWater();
+        SetField(fire.AddComponent<FireUnit>(), "IsKey", true);
+        RaiseTrigger(fire, MakeBody());
         for (int i = 0; i < 14; i++)
-            In(f, w);
-        True(f.activeSelf); In(f, w); True(!f.activeSelf && Runs);
+        {
+            RaiseTrigger(fire, water);
+        }
+        Assert.True(fire.activeSelf);
+        RaiseTrigger(fire, water);
+        Assert.True(!fire.activeSelf && PlayerRuns);
     }
 
-    [Fact] // 12: water to steam, to bubbles; lava to two stones
+    // job 12: water to steam or bubbles; lava to two stones
+    [Fact]
     public void FluidReactions()
     {
-        GameObject hot = Body("Hot"), soap = Body("Soap"); FluidUnit w = Fluid(F.Water), lava = Fluid(F.Lava);
-        var ws = Enumerable.Range(0, 10).Select(i => Fluid(F.Water)).ToArray(); Hit(w, hot); Hit(lava, Body("Cold"));
-        foreach (var u in ws)
-            Hit(u, soap);
-        R(); True(w == null && lava == null && ws.All(u => u == null) && Clones("yanwu").Length == 1 && Log.Contains("[Sound] Common:chiiiii"));
-        Equal(2, Clones("Stone").Count(t => t.parent == S && t.position == new Vector3(0, 9))); int n = Clones("Bubble").Length;
-        True(n > 0 && n < 10 && n == Log.Split("Common:bubble").Length - 1);
+        var hot = MakeBody("Hot");
+        var soap = MakeBody("Soap");
+        var water = MakeWater();
+        var lava = MakeFluid(FluidUnit.State.Lava);
+        var soapy = Enumerable.Range(0, 10).Select(i => MakeWater()).ToArray();
+        RaiseCollision(water, hot);
+        RaiseCollision(lava, MakeBody("Cold"));
+        foreach (var drop in soapy)
+        {
+            RaiseCollision(drop, soap);
+        }
+        Engine.RunFrame();
+        Assert.True(water == null && lava == null && soapy.All(drop => drop == null));
+        Assert.Single(Clones("yanwu"));
+        Assert.Contains("[Sound] Common:chiiiii", Log);
+        Assert.Equal(2, Clones("Stone").Count(t => t.parent == Stage && t.position == new Vector3(0, 9)));
+        int bubbles = Clones("Bubble").Length;
+        Assert.InRange(bubbles, 1, 9);
+        Assert.Equal(bubbles, Log.Split("Common:bubble").Length - 1);
     }
 
-    [Fact] // 12, 13, rule: electrified water; spreads through water only
+    // jobs 12, 13, rule: electricity spreads through water only
+    [Fact]
     public void Electricity()
     {
-        GameObject el = Level.Add("El", S), fx = Level.Add("effect", el.transform), kid = Level.Add("Kid", S);
-        el.AddComponent<ElectricUnit>(); kid.AddComponent<Animator>(); kid.AddComponent<ReactivityTrigger>();
-        FluidUnit a = Fluid(F.Water), b = Fluid(F.Water), c = Fluid(F.Water), d = Set(Fluid(F.Water, 0), "b_IsElectric");
-        var spark = Level.Add("Electric", b.transform); fx.SetActive(false); spark.SetActive(false); In(el, Body()); False(fx.activeSelf);
-        In(el, a); In(el, a); Hit(c, b); Hit(b, a); Hit(c, d);
-        True(a.IsElectric && b.IsElectric && !c.IsElectric && spark.activeSelf && fx.activeSelf && A(kid.transform).GetTrigger("fear"));
-        Single(Log.Split('\n'), l => l.Contains("Common:electric"));
+        var electric = Level.Add("El", Stage);
+        var effect = Level.Add("effect", electric.transform);
+        var kid = Level.Add("Kid", Stage);
+        electric.AddComponent<ElectricUnit>();
+        kid.AddComponent<Animator>();
+        kid.AddComponent<ReactivityTrigger>();
+        var waterA = MakeWater();
+        var waterB = MakeWater();
+        var waterC = MakeWater();
+        var chargedDry = SetField(MakeWater(0), "b_IsElectric", true);
+        var spark = Level.Add("Electric", waterB.transform);
+        effect.SetActive(false);
+        spark.SetActive(false);
+        RaiseTrigger(electric, MakeBody());
+        Assert.False(effect.activeSelf);
+        RaiseTrigger(electric, waterA);
+        RaiseTrigger(electric, waterA);
+        RaiseCollision(waterC, waterB);
+        RaiseCollision(waterB, waterA);
+        RaiseCollision(waterC, chargedDry);
+        Assert.True(waterA.IsElectric && waterB.IsElectric && !waterC.IsElectric);
+        Assert.True(spark.activeSelf && effect.activeSelf && AnimatorOf(kid.transform).GetTrigger("fear"));
+        Assert.Single(Log.Split('\n'), line => line.Contains("Common:electric"));
     }
 
-    [Fact] // 14: plug out -> opens 0.2 s later unless one is back; closes 2 s later
+    // job 14: plug out -> opens 0.2 s later, closes 2 s later
+    [Fact]
     public void Extinguisher()
     {
-        GameObject x = Level.Add("X", S), spray = Level.Add("Spray", x.transform), plug = Body("Plug"); var an = x.AddComponent<Animator>();
-        spray.AddComponent<ParticleSystem>(); Set(x.AddComponent<FireExtinguisherUnit>(), "IsKey"); R();
-        In(x, plug, "OnTriggerExit2D"); In(x, plug, "OnTriggerStay2D"); R(20); False(an.GetTrigger("open")); In(x, plug, "OnTriggerExit2D"); R(9);
-        False(an.GetTrigger("open")); R(); True(an.GetTrigger("open")); R(99); True(spray.activeSelf && !Runs); R();
-        True(an.GetTrigger("close") && !spray.activeSelf && Runs);
+        var extinguisher = Level.Add("X", Stage);
+        var spray = Level.Add("Spray", extinguisher.transform);
+        var plug = MakeBody("Plug");
+        var animator = extinguisher.AddComponent<Animator>();
+        spray.AddComponent<ParticleSystem>();
+        SetField(extinguisher.AddComponent<FireExtinguisherUnit>(), "IsKey", true);
+        Engine.RunFrame();
+        RaiseTrigger(extinguisher, plug, "OnTriggerExit2D");
+        RaiseTrigger(extinguisher, plug, "OnTriggerStay2D");
+        Engine.RunFrames(20);
+        Assert.False(animator.GetTrigger("open"));
+        RaiseTrigger(extinguisher, plug, "OnTriggerExit2D");
+        Engine.RunFrames(9);
+        Assert.False(animator.GetTrigger("open"));
+        Engine.RunFrame();
+        Assert.True(animator.GetTrigger("open"));
+        Engine.RunFrames(99);
+        Assert.True(spray.activeSelf && !PlayerRuns);
+        Engine.RunFrame();
+        Assert.True(animator.GetTrigger("close") && !spray.activeSelf && PlayerRuns);
     }
 
-    [Fact] // 15: beam to the emitter's left burns enemy and player, stops at obstacles
+    // job 15: beam burns enemy and player, stops at walls
+    [Fact]
     public void LaserBurns()
     {
-        var e = Enemy(4, 5, "deadFire"); Body(x: 7, y: 5); var l = Laser(0, 5, 180); R(2); Equal(3.5f, l.GetPosition(1).x, 3);
-        True(A(e).GetBool("deadFire")); R(6); Equal(6.5f, l.GetPosition(1).x, 3); Laser(2, 0, 0); R(2); True(P.GetTrigger("fire") && Over);
+        var enemy = MakeEnemy(4, 5, "deadFire");
+        MakeBody(x: 7, y: 5);
+        var beam = MakeLaser(0, 5, 180);
+        Engine.RunFrames(2);
+        Assert.Equal(3.5f, beam.GetPosition(1).x, 3);
+        Assert.True(AnimatorOf(enemy).GetBool("deadFire"));
+        Engine.RunFrames(6);
+        Assert.Equal(6.5f, beam.GetPosition(1).x, 3);
+        MakeLaser(2, 0, 0);
+        Engine.RunFrames(2);
+        Assert.True(PlayerAnimator.GetTrigger("fire") && IsGameOver);
     }
 
-    [Fact] // 15, #6: two bounces off glass, path length MaxLength
+    // jobs 15, #6: bounces off glass, path length MaxLength
+    [Fact]
     public void LaserBounces()
     {
-        Body("Glass", 2, 7).GetComponent<BoxCollider2D>().size = new Vector2(4, 1);
-        Body("Glass", 5, 10).GetComponent<BoxCollider2D>().size = new Vector2(1, 10); var l = Laser(0, 10, 135); R(2); Equal(4, l.positionCount);
-        Equal(2.5f, l.GetPosition(1).x, 3); Equal(10, Enumerable.Range(1, 3).Sum(i => Vector3.Distance(l.GetPosition(i - 1), l.GetPosition(i))), 3);
+        MakeBody("Glass", 2, 7).GetComponent<BoxCollider2D>().size = new Vector2(4, 1);
+        MakeBody("Glass", 5, 10).GetComponent<BoxCollider2D>().size = new Vector2(1, 10);
+        var beam = MakeLaser(0, 10, 135);
+        Engine.RunFrames(2);
+        Assert.Equal(4, beam.positionCount);
+        Assert.Equal(2.5f, beam.GetPosition(1).x, 3);
+        Assert.Equal(10, Enumerable.Range(1, 3).Sum(i => Vector3.Distance(beam.GetPosition(i - 1), beam.GetPosition(i))), 3);
     }
 
-    [Fact] // 16: CollisionTagDeletUnit; DeadTargetUnit for the player
+    // job 16: CollisionTagDeletUnit; DeadTargetUnit on the player
+    [Fact]
     public void ContactMarkers()
     {
-        GameObject a = Body(), b = Body(), hot = Body("Hot"), x = Body(); a.AddComponent<CollisionTagDeletUnit>().Tags.Add("Hot");
-        var u = b.AddComponent<CollisionTagDeletUnit>(); u.Tags.Add("Hot"); u.DeletGameOver = true; Hit(a, x); In(a, x); R(); True(a != null);
-        Hit(a, hot); R(); True(a == null && !Over); In(b, hot); R(); True(b == null && Over && P.GetTrigger("lose")); Level.Load(1);
-        var d = Dead(1, 2); Hit(Level.Player, d); R(); True(P.GetTrigger("fire") && d == null);
+        var quiet = MakeBody();
+        var fatal = MakeBody();
+        var hot = MakeBody("Hot");
+        var other = MakeBody();
+        quiet.AddComponent<CollisionTagDeletUnit>().Tags.Add("Hot");
+        var fatalUnit = fatal.AddComponent<CollisionTagDeletUnit>();
+        fatalUnit.Tags.Add("Hot");
+        fatalUnit.DeletGameOver = true;
+        RaiseCollision(quiet, other);
+        RaiseTrigger(quiet, other);
+        Engine.RunFrame();
+        Assert.True(quiet != null);
+        RaiseCollision(quiet, hot);
+        Engine.RunFrame();
+        Assert.True(quiet == null && !IsGameOver);
+        RaiseTrigger(fatal, hot);
+        Engine.RunFrame();
+        Assert.True(fatal == null && IsGameOver && PlayerAnimator.GetTrigger("lose"));
+        Level.Load(1);
+        var killer = MakeDeadObject(EnemyCommonUnit.EDeadType.Normal, PlayerController.EFinishType.Fire);
+        RaiseCollision(Level.Player, killer);
+        Engine.RunFrame();
+        Assert.True(PlayerAnimator.GetTrigger("fire") && killer == null);
     }
 }
