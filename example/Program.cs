@@ -26,6 +26,8 @@ public static class Program
         Console.WriteLine("== Play 1: pull the plug, the water puts the fire out ==");
         b_WithWall = true;
         SceneManager.LoadScene("Boot");
+        // The boot's first frame opens the Preloading window, which loads the level in the next.
+        Engine.RunFrame();
         StartLevel();
         Plug.SendMessage("OnMouseDown");
         Step(30);

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The boot scene's start: keeps one object across scenes with the managers that live on it,
-/// records the login, sets up consent and the A/B group, then loads the player's current level.
+/// records the login, sets up consent and the A/B group, then opens the Preloading window, which
+/// loads the player's current level.
 /// </summary>
 public class GameLauncher : MonoBehaviour
 {
@@ -21,6 +22,6 @@ public class GameLauncher : MonoBehaviour
 
     void Start()
     {
-        GameManager.SetConfigToLoadScene(LevelSetting.Instance.GetLevelConfig(GameData.GetLevelIndex()));
+        UIManager.Instance.OpenWindow<UIPreloading>(EUIName.Preloading, null);
     }
 }

@@ -190,7 +190,11 @@ public class ServiceTests : EngineTest
         Level.Add("D", p.transform).AddComponent<PlayableDirector>().playableAsset = tl;
         Resources.Register("Timeline/Intro", p);
         PlayerPrefs.SetInt("isSound2DMuteBackground", 1);
-        var ui = Boot();
+        SceneManager.RegisterScene("Boot", () => new GameObject("Game").AddComponent<GameLauncher>());
+        SceneManager.LoadScene("Boot");
+        Engine.RunFrames(2);
+        Assert.Equal("Level1", SceneManager.GetActiveScene().name);
+        var ui = UIManager.Instance;
         int n = 0;
         CutSceneManager.PlayCutScenes("Intro", () => n++);
         Engine.RunFrame();
@@ -201,6 +205,8 @@ public class ServiceTests : EngineTest
         Assert.Equal(1, n);
         m.OnTimelineOver(true);
         Assert.NotNull(ui.GetOpenWindow<UIPreloading>(EUIName.Preloading));
+        Engine.RunFrame();
+        Assert.Equal("Level1", SceneManager.GetActiveScene().name);
         CutSceneManager.SetCutScenesPlayed(Opening);
         Assert.True(CutSceneManager.GetCutScenesPlayed(Opening));
     }
