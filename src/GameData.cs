@@ -211,10 +211,8 @@ public class GameData
             PlayerPrefs.Save();
         }
 
-        // Fields are compared one by one, so a later day with a lower month or day number (e.g.
-        // from 12-31 to 1-1 of the next year) still counts through the year test, but a clock
-        // moved backwards does not reset the daily award.
-        if (DateTime.Now.Year > lastLogin.Year || DateTime.Now.Month > lastLogin.Month || DateTime.Now.Day > lastLogin.Day)
+        // The whole dates are compared, so a clock moved backwards does not reset the daily award.
+        if (DateTime.Now.Date > lastLogin)
         {
             SetLoginAwardGet(false);
             // Counts distinct login days, not consecutive ones; a gap of several days adds only

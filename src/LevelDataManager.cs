@@ -115,13 +115,13 @@ public class LevelDataManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// Does nothing when the key has never been played. It does not call Save, so the flag is
-    /// written only by a later Save.
+    /// Does nothing when the key has never been played.
     /// </summary>
     public void SetLevelClear(int key)
     {
         if (m_Data == null || m_Data.Dic_Data.ContainsKey(key) == false) return;
         m_Data.Dic_Data[key].IsClear = true;
+        Save();
     }
 
     public int GetTotalTimes(int key)

@@ -53,7 +53,13 @@ public class DataTests : EngineTest
         G.SetLogin();
         Assert.Equal(1, G.GetLoginDays());
         Assert.True(G.GetLoginAwardGet());
-        foreach (string d in new[] { DateTime.Today.AddDays(-1).ToString("yyyy-M-d"), "2020-12-31" })
+        foreach (string d in new[] { DateTime.Today.AddDays(1).ToString("yyyy-M-d"), DateTime.Today.Year + 1 + "-1-1" })
+        {
+            PlayerPrefs.SetString("LoginDate", d);
+            G.SetLogin();
+            Assert.True(G.GetLoginAwardGet());
+        }
+        foreach (string d in new[] { DateTime.Today.AddDays(-5).ToString("yyyy-M-d"), "2020-12-31" })
         {
             PlayerPrefs.SetString("LoginDate", d);
             G.SetLoginAwardGet(true);
@@ -64,7 +70,6 @@ public class DataTests : EngineTest
         Assert.Equal(3, G.GetLoginDays());
     }
 
-    // A later stored date (clock moved back) is no new day; fails now: fields compared one by one.
     [Fact]
     public void Progress()
     {
@@ -184,6 +189,8 @@ public class DataTests : EngineTest
         m.AddHintTimes(5);
         Assert.Equal(0, m.GetFirstClearTimes(5));
         m.SetLevelClear(5);
+        m = Wake<LevelDataManager>();
+        Assert.Equal((2, 1), (m.GetFirstClearTimes(5), m.GetFirstClearHintTimes(5)));
         m.AddPlayTimes(5);
         m.AddReviveTimes(5);
         m.AddHintTimes(5);
