@@ -199,13 +199,11 @@ public class LevelPlayTests : EngineTest
         f.m_SpawnNum = 20;
         go.SendMessage("PreSpawn");
         go.SendMessage("PreSpawn");
-        Engine.RunFrame();
         Assert.Equal(20, go.GetComponentsInChildren<FluidUnit>().Length);
         for (int i = 0; i < 20; i++) Assert.InRange(Vector3.Distance(go.transform.GetChild(i).position, o), 0, .5f);
         f.m_FluidState = FluidUnit.State.Gas;
         f.m_SpawnWidth = 4;
         go.SendMessage("PreSpawn");
-        Engine.RunFrame();
         float far = 0;
         for (int i = 0; i < 20; i++)
         {
@@ -216,7 +214,6 @@ public class LevelPlayTests : EngineTest
         }
         Assert.True(far > .6f);
         go.SendMessage("ClearChild");
-        Engine.RunFrame();
         Assert.Equal(0, go.transform.childCount);
 
         var red = Gizmos.color = new Color(1, 0, 0);

@@ -40,6 +40,17 @@ public class Object
         }
     }
 
+    /// <summary>
+    /// Takes effect at once, as the end-of-frame pass of Destroy does.
+    /// </summary>
+    public static void DestroyImmediate(Object obj)
+    {
+        if (!IsNull(obj))
+        {
+            Engine.DestroyNow(obj);
+        }
+    }
+
     public static void DontDestroyOnLoad(Object target)
     {
         GameObject go = target as GameObject ?? ((Component)target).gameObject;
