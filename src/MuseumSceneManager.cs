@@ -262,9 +262,8 @@ public class MuseumSceneManager : MonoBehaviour
 
     public void CameraQuitInterview(Action onOver)
     {
-        // Unlike UnlockItemMove this index is not clamped, so InterViewChapter / 2 must be a valid
-        // camera point.
-        Vector3 targetPos = CameraPoints[InterViewChapter / 2].position;
+        // Clamped to the last camera point, as in UnlockItemMove.
+        Vector3 targetPos = CameraPoints[Mathf.Clamp(InterViewChapter / 2, 0, CameraPoints.Length - 1)].position;
         StartCoroutine(MoveTo(targetPos, 0f, onMoveOver: onOver));
         StartCoroutine(LerpSize(9.8f));
         InterviewRoot.SetActive(false);

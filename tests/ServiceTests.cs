@@ -211,7 +211,7 @@ public class ServiceTests : EngineTest
         Assert.True(CutSceneManager.GetCutScenesPlayed(Opening));
     }
 
-    static M Museum(string data)
+    static M Museum(string data, int chapters = 4)
     {
         PlayerPrefs.SetString("PlayerMuseumData", data);
         M m = null;
@@ -224,14 +224,15 @@ public class ServiceTests : EngineTest
                 Level.Add(k, r).AddComponent<MuseumItemUnit>().m_Config = new MuseumItemConfig { Index = i, Key = k, UnlockLevel = 7 };
             var cp = Level.Add("CameraPoints", r).transform;
             m = r.gameObject.AddComponent<M>();
-            m.ChapterRoot = new GameObject[4];
+            m.ChapterRoot = new GameObject[chapters];
             m.TouristRoot = new GameObject[4];
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < chapters; i++)
             {
-                Level.Add("P", cp, 10 * i);
                 var ch = m.ChapterRoot[i] = Level.Add("Ch", r, 10 * i);
                 Level.Add("CameraPoint", ch.transform, 10 * i, 1);
                 Level.Add("InterviewPoint", ch.transform, 10 * i, 2);
+                if (i >= 4) continue;
+                Level.Add("P", cp, 10 * i);
                 var t = m.TouristRoot[i] = Level.Add("T" + i, r);
                 t.AddComponent<Animation>().Play();
                 Level.Add("A", t.transform).AddComponent<Animator>();
@@ -312,6 +313,13 @@ public class ServiceTests : EngineTest
         Assert.Equal(5f, cam.transform.position.x);
         Engine.RunFrames(60);
         Assert.Equal((false, 0f, 9.8f), (done, cam.transform.position.x, cam.orthographicSize));
+        SceneManager.LoadScene("X");
+        // #14: a chapter past the camera points returns to the last one
+        M.SetMuseumAward(9, new LevelConfig(), null);
+        m = Museum("", 10);
+        m.CameraQuitInterview(() => done = true);
+        Engine.RunFrames(60);
+        Assert.Equal((true, 30f), (done, Camera.main.transform.position.x));
         SceneManager.LoadScene("X");
     }
 }
