@@ -214,7 +214,7 @@ public class EnemyCommonUnit : EnemyController, ILevelTarget, IVelocityBeforeCol
                 }
                 break;
             case "Gas":
-                Dead(EDeadType.Normal);
+                Dead(EDeadType.Gas);
                 break;
             default:
                 break;

@@ -105,7 +105,7 @@ public class LevelUnitTests : EngineTest
         RaiseTrigger(enemies[2], MakeBody("Gas"));
         RaiseCollision(enemies[3], killer);
         Assert.True(AnimatorOf(enemies[0]).GetBool("deadFire") && AnimatorOf(enemies[1]).GetBool("deadElectric"));
-        Assert.True(AnimatorOf(enemies[2]).GetBool("dead") && AnimatorOf(enemies[3]).GetBool("deadGas") && !hat.activeSelf);
+        Assert.True(AnimatorOf(enemies[2]).GetBool("deadGas") && AnimatorOf(enemies[3]).GetBool("deadGas") && !hat.activeSelf);
         var coin = Clones("Coin")[0];
         Assert.True(coin.GetComponent<Rigidbody2D>().velocity == new Vector2(0, 10) && coin.position == new Vector3(10, .5f));
         Engine.RunFrames(74);
