@@ -75,10 +75,11 @@ public class LaserLineUnit : MonoBehaviour
                 }
                 else if (hit.rigidbody.gameObject.CompareTag("Glass"))//玻璃反射
                 {
-                    // Reflecting from a point on the glass surface may hit the same collider again
-                    // at distance zero.
+                    // The reflected cast starts 0.01 off the glass surface, counted in the length,
+                    // so it cannot hit the same collider again at distance zero.
                     Vector2 reflect = Vector2.Reflect(hit.point - origin, hit.normal).normalized;
-                    LaunchLine(hit.point, reflect);
+                    nowLength += 0.01f;
+                    LaunchLine(hit.point + reflect * 0.01f, reflect);
                 }
             }
             return true;
