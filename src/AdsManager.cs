@@ -245,66 +245,66 @@ public class AdsManager : MonoBehaviour
         {
             MagicTavernHelper.TrackADS(EAdsType.rewardedVideo.ToString(), (int)EActionType.Finish, (int)m_RewardVideoType, MagicTavernHelper.ADS_FAILED.None);
             string adPos = string.Empty;
-            string cCurrenyId = string.Empty;
-            int cCurrenyAmount = 0;
+            string currencyId = string.Empty;
+            int currencyAmount = 0;
             switch (m_RewardVideoType)
             {
                 case ERewardVideoType.LevelHint:
                     adPos = "LevelHint";
-                    cCurrenyId = "Hint";
-                    cCurrenyAmount = 1;
+                    currencyId = "Hint";
+                    currencyAmount = 1;
                     break;
                 case ERewardVideoType.GameOverMoreCoin:
                     adPos = "LevelWin";
-                    cCurrenyId = "Coin";
-                    cCurrenyAmount = 4;
+                    currencyId = "Coin";
+                    currencyAmount = 4;
                     break;
                 case ERewardVideoType.GameOverFailHint:
                     adPos = "LevelFail";
-                    cCurrenyId = "Hint";
-                    cCurrenyAmount = 1;
+                    currencyId = "Hint";
+                    currencyAmount = 1;
                     break;
                 case ERewardVideoType.VideoGetSkin:
                     adPos = "GetSkin_shop";
-                    cCurrenyId = "Skin";
-                    cCurrenyAmount = 1;
+                    currencyId = "Skin";
+                    currencyAmount = 1;
                     break;
                 case ERewardVideoType.VideoCoin:
                     adPos = "GetEnoughCoins";
-                    cCurrenyId = "Coin";
-                    cCurrenyAmount = 200;
+                    currencyId = "Coin";
+                    currencyAmount = 200;
                     break;
                 case ERewardVideoType.SkinUnlock:
                     adPos = "GetSkin_levelend";
-                    cCurrenyId = "skin";
-                    cCurrenyAmount = 1;
+                    currencyId = "skin";
+                    currencyAmount = 1;
                     break;
                 case ERewardVideoType.SlotMachine:
                     adPos = "GetExhibit_levelend";
-                    cCurrenyId = "exhibit";
-                    cCurrenyAmount = 1;
+                    currencyId = "exhibit";
+                    currencyAmount = 1;
                     break;
                 case ERewardVideoType.MuseumRandomItem:
                     adPos = "GetUpgradeItem_levelend";
-                    cCurrenyId = "upgrade item";
-                    cCurrenyAmount = 1;
+                    currencyId = "upgrade item";
+                    currencyAmount = 1;
                     break;
                 case ERewardVideoType.MuseumInterview:
                     adPos = "Tips";
-                    cCurrenyId = "tips";
-                    cCurrenyAmount = 400;
+                    currencyId = "tips";
+                    currencyAmount = 400;
                     break;
                 case ERewardVideoType.MuseumItemUnlcok:
                     adPos = "GetUpgradeItem_museum";
-                    cCurrenyId = "upgrade item";
-                    cCurrenyAmount = 1;
+                    currencyId = "upgrade item";
+                    currencyAmount = 1;
                     break;
             }
 
             // Types without a case (e.g. MuseumTourist) are tracked as finished but send no
             // DeltaDNA reward event.
-            if (adPos != string.Empty && cCurrenyId != string.Empty)
-                DeltaDNAEventHelper.TrackRewardedVideoEvent(MagicTavernHelper.Level, adPos, cCurrenyId, cCurrenyAmount);
+            if (adPos != string.Empty && currencyId != string.Empty)
+                DeltaDNAEventHelper.TrackRewardedVideoEvent(MagicTavernHelper.Level, adPos, currencyId, currencyAmount);
         }
         else
         {

@@ -264,11 +264,11 @@ public class EnemyCommonUnit : EnemyController, ILevelTarget, IVelocityBeforeCol
         m_Rigidbody.gravityScale = 1;
         if (m_DropItemPrefab != null)
         {
-            GameObject decoration = Instantiate<GameObject>(m_DropItemPrefab);
+            GameObject dropItem = Instantiate<GameObject>(m_DropItemPrefab);
             // The drop spawns at the collider's vertical offset along the enemy's up axis; the
             // impulse is multiplied by its mass, so m_DropForce acts as a change in speed.
-            decoration.transform.position = transform.position + transform.up * m_Collider.offset.y;
-            Rigidbody2D rigid = decoration.GetComponent<Rigidbody2D>();
+            dropItem.transform.position = transform.position + transform.up * m_Collider.offset.y;
+            Rigidbody2D rigid = dropItem.GetComponent<Rigidbody2D>();
             rigid.AddForce(Vector2.up * m_DropForce * rigid.mass, ForceMode2D.Impulse);
             rigid.AddTorque(m_DropTorque, ForceMode2D.Impulse);
         }

@@ -8,7 +8,7 @@ public class FireExtinguisherUnit : MonoBehaviour, ILevelTarget
     [SerializeField] private bool IsKey;
     private Animator m_Animator;
     private bool b_IsFinish;
-    private bool b_CaneOpen = true;
+    private bool b_CanOpen = true;
     public bool IsUnlock
     {
         get
@@ -41,7 +41,7 @@ public class FireExtinguisherUnit : MonoBehaviour, ILevelTarget
         if (collision.attachedRigidbody.gameObject.CompareTag("Plug"))
         {
             // Any plug still overlapping during the delay cancels the opening.
-            b_CaneOpen = false;
+            b_CanOpen = false;
         }
     }
 
@@ -54,7 +54,7 @@ public class FireExtinguisherUnit : MonoBehaviour, ILevelTarget
         if (collision.attachedRigidbody.gameObject.CompareTag("Plug"))
         {
             b_IsFinish = true;
-            b_CaneOpen = true;
+            b_CanOpen = true;
             // The 0.2 second delay lets a plug that only slid out briefly re-enter and block the
             // opening.
             Invoke("CheckOpen", .2f);
@@ -63,7 +63,7 @@ public class FireExtinguisherUnit : MonoBehaviour, ILevelTarget
 
     private void CheckOpen()
     {
-        if (b_CaneOpen)
+        if (b_CanOpen)
         {
             Common.PlaySoundEffect("Common:extinguisher");
             m_Animator.SetTrigger("open");

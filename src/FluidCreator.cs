@@ -63,12 +63,12 @@ public class FluidCreator : MonoBehaviour
         else
         {
             float intervalAngle = 0.1f;
-            Matrix4x4 cyber = Gizmos.matrix;
+            Matrix4x4 oldMatrix = Gizmos.matrix;
             // Rotating 90° about x tilts the XZ circle into the object's XY plane.
             Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation * Quaternion.AngleAxis(90, Vector3.right), Vector3.one);
-            Color orginClor = Gizmos.color;
+            Color oldColor = Gizmos.color;
             Gizmos.color = m_GizmosColor;
-            Vector3 formNode = Vector3.zero;
+            Vector3 fromNode = Vector3.zero;
             Vector3 startNode = Vector3.zero;
             // Steps of 0.1 radian give 63 points; the last point is joined back to the first to
             // close the circle.
@@ -83,14 +83,14 @@ public class FluidCreator : MonoBehaviour
                 }
                 else
                 {
-                    Gizmos.DrawLine(formNode, currentNode);
+                    Gizmos.DrawLine(fromNode, currentNode);
                 }
-                formNode = currentNode;
+                fromNode = currentNode;
             }
-            Gizmos.DrawLine(startNode, formNode);
-            Gizmos.color = orginClor;
+            Gizmos.DrawLine(startNode, fromNode);
+            Gizmos.color = oldColor;
             // Gizmo matrix and color are restored so later gizmo drawing is not affected.
-            Gizmos.matrix = cyber;
+            Gizmos.matrix = oldMatrix;
         }
     }
 

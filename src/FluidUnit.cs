@@ -41,7 +41,7 @@ public class FluidUnit : MonoBehaviour
             return b_IsElectric;
         }
     }
-    private void Delet()
+    private void Delete()
     {
         // The state is set to None before destruction, so later callbacks in the same step react
         // no more.
@@ -53,24 +53,24 @@ public class FluidUnit : MonoBehaviour
     {
         // Deletion is delayed until the end of the frame, so the transform is still readable for
         // the two stones.
-        Delet();
+        Delete();
         for (int i = 0; i < 2; i++)
         {
-            GameObject gameObject = Instantiate<GameObject>(Resources.Load<GameObject>("Objectitem/Stone"), transform.parent);
-            gameObject.transform.position = transform.position;
+            GameObject stone = Instantiate<GameObject>(Resources.Load<GameObject>("Objectitem/Stone"), transform.parent);
+            stone.transform.position = transform.position;
         }
     }
 
     private bool ChangeToBubble()
     {
-        Delet();
+        Delete();
         // Random.Range with ints excludes the upper bound, so values 1 to 10 give a 30% chance of
         // a bubble.
         if (Random.Range(1, 11) <= 3)
         {
             Common.PlaySoundEffect("Common:bubble");
-            GameObject gameObject = Instantiate<GameObject>(Resources.Load<GameObject>("Objectitem/Bubble"), transform.parent);
-            gameObject.transform.position = transform.position;
+            GameObject bubble = Instantiate<GameObject>(Resources.Load<GameObject>("Objectitem/Bubble"), transform.parent);
+            bubble.transform.position = transform.position;
             return true;
         }
         return false;
@@ -99,7 +99,7 @@ public class FluidUnit : MonoBehaviour
                 // other water, and turns to bubbles on soap.
                 if (collision.gameObject.CompareTag("Hot")|| collision.gameObject.CompareTag("Stone"))
                 {
-                    Delet();
+                    Delete();
                     ParticleSystem system = Instantiate<ParticleSystem>(Resources.Load<ParticleSystem>("Particles/yanwu"));
                     system.transform.position = transform.position;
                     Destroy(system.gameObject, system.main.duration);

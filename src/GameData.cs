@@ -57,7 +57,7 @@ public class GameData
 
     #endregion
 
-    #region funciton
+    #region function
     public static Action<int, Vector3?> OnDiamondUpdate;
     public static Action<int, Vector3> OnExpUpdate;
     #endregion
@@ -144,13 +144,13 @@ public class GameData
     {
         // With isAdd, num is a delta and may be negative to spend; otherwise it replaces the
         // total. The sum is not clamped, so a balance can go below zero.
-        int msg = isAdd ? GetCoin() + num : num;
-        PlayerPrefs.SetInt(KEY_COIN, msg);
+        int total = isAdd ? GetCoin() + num : num;
+        PlayerPrefs.SetInt(KEY_COIN, total);
         PlayerPrefs.Save();
         // Listeners get the new total and the optional world position the change started from,
         // after the save.
         if (OnCoinUpdate != null)
-            OnCoinUpdate(msg, startPos);
+            OnCoinUpdate(total, startPos);
     }
 
     public static int GetCoin()
@@ -164,11 +164,11 @@ public class GameData
     public static void SetDiamond(int num, Vector3? startPos, bool isAdd = true)
     {
         // Same rule as coins: delta when isAdd, absolute value otherwise, no clamping.
-        int msg = isAdd ? GetDiamond() + num : num;
-        PlayerPrefs.SetInt(KEY_DIAMOND, msg);
+        int total = isAdd ? GetDiamond() + num : num;
+        PlayerPrefs.SetInt(KEY_DIAMOND, total);
         PlayerPrefs.Save();
         if (OnDiamondUpdate != null)
-            OnDiamondUpdate(msg, startPos);
+            OnDiamondUpdate(total, startPos);
     }
     public static int GetDiamond()
     {
@@ -369,9 +369,9 @@ public class GameData
     {
         // "1.1.1" becomes "111", padded to "1110", giving a base of 1110; adding the mode gives
         // versions 1110, 1111 or 1112.
-        string tempXvalue = "1.1.1".Replace(".", string.Empty);
-        tempXvalue = tempXvalue.PadRight(4, '0');
-        GameData.DEFAULT_AB_VERSION = int.Parse(tempXvalue);
+        string versionText = "1.1.1".Replace(".", string.Empty);
+        versionText = versionText.PadRight(4, '0');
+        GameData.DEFAULT_AB_VERSION = int.Parse(versionText);
 
         if (forceSetType.HasValue)
         {
@@ -391,15 +391,15 @@ public class GameData
                 // Uses the last six hex digits of the device UID, so the group is stable per
                 // device; the UID must be at least six hex characters or this throws.
                 uid = uid.Substring(uid.Length - 6, 6);
-                int md5Value = Convert.ToInt32(uid, 16);
+                int uidValue = Convert.ToInt32(uid, 16);
 
                 // enumMax is 2, so new users split only between Default and Tourist; OldUser is
                 // reached here only if the enum grows.
                 int enumMax = Enum.GetValues(typeof(GameModeType)).Length - 1;
-                md5Value = enumMax > 0 ? md5Value % enumMax : 0;
+                uidValue = enumMax > 0 ? uidValue % enumMax : 0;
                 Debug.Log("##########AB Test uid New User===========modulo=" + enumMax);
 
-                switch (md5Value)
+                switch (uidValue)
                 {
                     case 0:
                         ABGameType = GameModeType.Mode_Default;

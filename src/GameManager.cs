@@ -265,14 +265,14 @@ public class GameManager : PBase
         OnHintOver?.Invoke();
     }
 
-    private int destroyTreatureCount = 0;
+    private int destroyTreasureCount = 0;
     public void DestroyLevelTarget(int addValue)
     {
         if (IsGameOver) return;
-        destroyTreatureCount += addValue;
+        destroyTreasureCount += addValue;
         // The total is cumulative and only resets on a new scene instance. With addValue 5, the
         // third call reaches 15 and loses.
-        if (destroyTreatureCount >= 15)
+        if (destroyTreasureCount >= 15)
         {
             PlayerController.Instance.SetFinishState(PlayerController.EFinishType.Lose, false);
         }

@@ -13,7 +13,7 @@ public class MuseumData
 }
 public class MuseumDataManager : MonoBehaviour
 {
-    private const string DATE_KEY = "PlayerMuseumData";
+    private const string DATA_KEY = "PlayerMuseumData";
     private MuseumData m_Data;
     public static MuseumDataManager Instance { get; private set; }
     void Awake()
@@ -24,7 +24,7 @@ public class MuseumDataManager : MonoBehaviour
 
     public void Load()
     {
-        string data = PlayerPrefs.GetString(DATE_KEY, string.Empty);
+        string data = PlayerPrefs.GetString(DATA_KEY, string.Empty);
         if (string.IsNullOrEmpty(data))
         {
             m_Data = new MuseumData();
@@ -37,7 +37,7 @@ public class MuseumDataManager : MonoBehaviour
     public void Save()
     {
         string data = JsonUtility.ToJson(m_Data);
-        PlayerPrefs.SetString(DATE_KEY, data);
+        PlayerPrefs.SetString(DATA_KEY, data);
         PlayerPrefs.Save();
     }
 
