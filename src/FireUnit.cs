@@ -14,7 +14,7 @@ public class FireUnit : MonoBehaviour,ILevelTarget
             if(!IsKey)
                 return true;
             // A key fire counts as unlocked only once its own object has been deactivated.
-            return IsKey && !this.gameObject.activeSelf;
+            return !gameObject.activeSelf;
         }
     }
 

@@ -41,7 +41,7 @@ public class ShopManager : MonoBehaviour
 
     }
 
-    static int saveIapType;
+    static int savedIapType;
     public static void RequestPurchase(string configKey, int iapSource, Action onSuccess, Vector3? coinPos = null)
     {
         // Sources above 10000 are reduced to their last four digits, so 10023 becomes 23.
@@ -63,7 +63,7 @@ public class ShopManager : MonoBehaviour
                 }
                 break; 
         }
-        saveIapType = iapType;
+        savedIapType = iapType;
         RenveVanHelper.Track("iap", 1, iapSource, iapType);
         // Replaces any earlier callback; only the latest request receives the result.
         IapManager.purchaseFinishDelegate = (sku, result) =>
@@ -78,8 +78,6 @@ public class ShopManager : MonoBehaviour
 
                        float _revenue = float.Parse(iapSkuInfo.numericPrice);
                        string _currency = iapSkuInfo.currency;
-                       string _productId = iapSkuInfo.identifier;
-                       string key = config.key;
 
                        if (configKey == "VIP")//重复VIP不做通知
                        {
@@ -88,7 +86,7 @@ public class ShopManager : MonoBehaviour
                        {
                            // The price is in hundredths with the currency after it, so 4.99 USD
                            // becomes "499.USD".
-                           var price = Convert.ToInt32(Convert.ToSingle(iapSkuInfo.numericPrice) * 100).ToString() + "." + _currency;
+                           var price = Convert.ToInt32(_revenue * 100).ToString() + "." + _currency;
                            RenveVanHelper.Track("iap", 2, iapSource, iapType);
                            RenveVanHelper.Track("pay", iapSource, config.key, price);
                        }
@@ -127,11 +125,11 @@ public class ShopManager : MonoBehaviour
     static int savedIapSource = -1;
     public static void OnShopPurchaseSuccess(string key, Vector3? coinPos)
     {
-        StoreTemplate currentRMB = StoreTemplate.Tem(key);
+        StoreTemplate template = StoreTemplate.Tem(key);
         // Coins are granted only when the bundle includes any.
-        if(currentRMB.GetCoin > 0)
+        if(template.GetCoin > 0)
         { 
-            GameData.SetCoin(currentRMB.GetCoin, coinPos, true);
+            GameData.SetCoin(template.GetCoin, coinPos, true);
         }
         switch (key)
         {
@@ -150,7 +148,7 @@ public class ShopManager : MonoBehaviour
 
     public static void OnShopPurchaseFail(string result)
     {
-        RenveVanHelper.Track("iap", 3, savedIapSource, saveIapType, result);
+        RenveVanHelper.Track("iap", 3, savedIapSource, savedIapType, result);
         Debug.Log("=== IAP Callback: Fail " +result);
     }
 }

@@ -18,7 +18,6 @@ public static class IapManager
     {
         public string numericPrice;
         public string currency;
-        public string identifier;
     }
 
     public static Action<string, IapResult> purchaseFinishDelegate;
@@ -39,7 +38,7 @@ public static class IapManager
 
     public static SkuInfo GetSkuInfo(string id)
     {
-        return new SkuInfo { numericPrice = m_Price, currency = m_Currency, identifier = id };
+        return new SkuInfo { numericPrice = m_Price, currency = m_Currency };
     }
 
     public static void InAppPurchase(string id)
