@@ -66,7 +66,7 @@ public class LevelUnitTests : EngineTest
         return laser.AddComponent<LineRenderer>();
     }
 
-    // job 11: chases what it sees, not past a LevelObstacle; touch kills
+    // chases what it sees, not past a LevelObstacle; touch kills
     [Fact]
     public void EnemyChases()
     {
@@ -84,7 +84,7 @@ public class LevelUnitTests : EngineTest
         Assert.True(PlayerAnimator.GetTrigger("stone") && IsGameOver);
     }
 
-    // jobs 11, 16: deaths by kind, drop, DeadHide; key -> level check
+    // deaths by kind, drop, DeadHide; key -> level check
     [Fact]
     public void EnemyDies()
     {
@@ -114,7 +114,7 @@ public class LevelUnitTests : EngineTest
         Assert.True(PlayerRuns);
     }
 
-    // jobs 11, 16, #6: fast hits kill; particle at the contact
+    // fast hits kill; particle at the contact
     [Fact]
     public void EnemyFastHit()
     {
@@ -135,7 +135,7 @@ public class LevelUnitTests : EngineTest
         Assert.Equal(new[] { new Vector3(0, 20), new Vector3(10, 1) }, Clones("shouji").Select(t => t.position));
     }
 
-    // job 11: finish items; ElectricEel kills listed prey
+    // finish items; ElectricEel kills listed prey
     [Fact]
     public void EnemyFinishItemAndPrey()
     {
@@ -157,7 +157,7 @@ public class LevelUnitTests : EngineTest
         Assert.True(AnimatorOf(key).GetTrigger("finish") && key.IsUnlock && bomb == null);
     }
 
-    // rule: unknown death parameter -> "dead"; dies once
+    // unknown death parameter -> "dead"; dies once
     [Fact]
     public void EnemyDeathRules()
     {
@@ -171,7 +171,7 @@ public class LevelUnitTests : EngineTest
         Assert.Empty(Clones("shandian"));
     }
 
-    // job 12: key fire out at the 15th water drop
+    // key fire out at the 15th water drop
     [Fact]
     public void FireOut()
     {
@@ -188,7 +188,7 @@ public class LevelUnitTests : EngineTest
         Assert.True(!fire.activeSelf && PlayerRuns);
     }
 
-    // job 12: water to steam or bubbles; lava to two stones
+    // water to steam or bubbles; lava to two stones
     [Fact]
     public void FluidReactions()
     {
@@ -213,7 +213,7 @@ public class LevelUnitTests : EngineTest
         Assert.Equal(bubbles, Log.Split("Common:bubble").Length - 1);
     }
 
-    // jobs 12, 13, rule: electricity spreads through water only
+    // electricity spreads through water only
     [Fact]
     public void Electricity()
     {
@@ -242,7 +242,7 @@ public class LevelUnitTests : EngineTest
         Assert.Single(Log.Split('\n'), line => line.Contains("Common:electric"));
     }
 
-    // job 14: plug out -> opens 0.2 s later, closes 2 s later
+    // plug out -> opens 0.2 s later, closes 2 s later
     [Fact]
     public void Extinguisher()
     {
@@ -268,7 +268,7 @@ public class LevelUnitTests : EngineTest
         Assert.True(animator.GetTrigger("close") && !spray.activeSelf && PlayerRuns);
     }
 
-    // job 15: beam burns enemy and player, stops at walls
+    // beam burns enemy and player, stops at walls
     [Fact]
     public void LaserBurns()
     {
@@ -285,7 +285,7 @@ public class LevelUnitTests : EngineTest
         Assert.True(PlayerAnimator.GetTrigger("fire") && IsGameOver);
     }
 
-    // jobs 15, #6: bounces off glass, path length MaxLength
+    // bounces off glass, path length MaxLength
     [Fact]
     public void LaserBounces()
     {
@@ -298,7 +298,7 @@ public class LevelUnitTests : EngineTest
         Assert.Equal(10, Enumerable.Range(1, 3).Sum(i => Vector3.Distance(beam.GetPosition(i - 1), beam.GetPosition(i))), 3);
     }
 
-    // job 16: CollisionTagDeletUnit; DeadTargetUnit on the player
+    // CollisionTagDeletUnit; DeadTargetUnit on the player
     [Fact]
     public void ContactMarkers()
     {

@@ -314,7 +314,7 @@ public class ServiceTests : EngineTest
         Engine.RunFrames(60);
         Assert.Equal((false, 0f, 9.8f), (done, cam.transform.position.x, cam.orthographicSize));
         SceneManager.LoadScene("X");
-        // #14: a chapter past the camera points returns to the last one
+        // a chapter past the camera points returns to the last one
         M.SetMuseumAward(9, new LevelConfig(), null);
         m = Museum("", 10);
         m.CameraQuitInterview(() => done = true);
